@@ -1,0 +1,35 @@
+	using UnityEngine;
+	using static Events.GameEvents;
+	using Events;
+
+	/// <summary>
+	/// Relays animation moments to the game's event system. Each public method builds one event and
+	/// dispatches it, keeping no state between calls.
+	/// </summary>
+	public class NetReleaseDrawInEvents : MonoBehaviour {
+		// Start is called before the first frame update
+		void Start() {
+		}
+
+		// Update is called once per frame
+		void Update() {
+		}
+
+		public void PauseNetRelease()
+		{
+			SailorReleaseHandContractionEvent eventParam = new SailorReleaseHandContractionEvent(SailorReleaseHandContractionEvent.TYPE);
+			DispatchEvent(eventParam);
+		}
+
+		public void Dive()
+		{
+			var eventParam = new DiveEvent(DiveEvent.TYPE);
+			DispatchEvent(eventParam);
+		}
+
+		public void ThrowFish()
+		{
+			var eventParam = new DiveEvent(ThrowFishesEvent.TYPE);
+			DispatchEvent(eventParam);
+		}
+	}
