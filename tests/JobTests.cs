@@ -5,8 +5,9 @@ using Events;
 using UnityEngine;
 using Xunit;
 
-// One test a job of shared/JOBS.md, each through the example's scene. The tests share the engine's
-// static state (the pool's Instance, the event listeners, Time), so they stay in this one class.
+// One test a job of shared/JOBS.md, then the rules that the jobs rest on, each through the example's
+// scene. The tests share the engine's static state (the pool's Instance, the event listeners, Time),
+// so they stay in this one class.
 public class JobTests
 {
     private readonly Scene scene = new Scene();
@@ -122,5 +123,48 @@ public class JobTests
         foreach (var type in types) GameEvents.AddEventListener(type, e => heard.Add(e.type));
         foreach (var name in new[] { "PauseNetRelease", "Dive", "ThrowFish" }) scene.sailor.gameObject.SendMessage(name);
         Assert.Equal(types, heard);
+    }
+
+    [Fact]
+    public void PoolHandsOutFreedCopiesAgainGrowsWhenFullAndRefusesUnknownNames()
+    {
+        var pool = ObjectPool.Instance;
+        var first = pool.Instantiate("Fish");
+        first.SetActive(false);
+        Assert.Same(first, pool.Instantiate("Fish"));
+        var taken = new[] { first, pool.Instantiate("Fish"), pool.Instantiate("Fish") };
+        var grown = pool.Instantiate("Fish");
+        Assert.DoesNotContain(grown, taken);
+        Assert.True(grown.activeInHierarchy);
+        grown.SetActive(false);
+        Assert.Same(grown, pool.Instantiate("Fish"));
+        Assert.Null(pool.Instantiate("Shark"));
+    }
+
+    [Fact]
+    public void ASecondPoolDestroysItsOwnGameObject()
+    {
+        var second = new Scene();
+        second.Awake();
+        Assert.False(second.pool.gameObject);
+        Assert.True(scene.pool.gameObject);
+        Assert.Same(scene.pool, ObjectPool.Instance);
+    }
+
+    [Fact]
+    public void ListenersHearOnlyEventsOfTheirOwnType()
+    {
+        var heard = new List<BaseEvent>();
+        GameEvents.AddEventListener(DiveEvent.TYPE, heard.Add);
+        foreach (var name in new[] { "PauseNetRelease", "Dive", "ThrowFish" }) scene.sailor.gameObject.SendMessage(name);
+        Assert.Equal(DiveEvent.TYPE, Assert.Single(heard).type);
+    }
+
+    [Fact]
+    public void WithoutDebugTheSunStandsAtTheRealTimeOfDay()
+    {
+        scene.Frame(0.02f);
+        var gap = Math.Abs(scene.SunMinute() - DateTime.Now.TimeOfDay.TotalMinutes);
+        Assert.True(Math.Min(gap, 1440 - gap) < 0.1, $"the sun stands at minute {scene.SunMinute()}");
     }
 }
