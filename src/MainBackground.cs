@@ -188,7 +188,7 @@ public class MainBackground : MonoBehaviour
     private void OnEnterDaylight()
     {
         Events.GameEvents.DispatchEvent(new Events.DaylightEvent(Events.DaylightEvent.TYPE));
-        if (Mathf.Approximately(clouds.Alpha, 1f))
+        if (!Mathf.Approximately(clouds.Alpha, 1f))
         {
             clouds.Alpha = 1;
         }

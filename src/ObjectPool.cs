@@ -17,6 +17,7 @@
 			if( Instance ) 
 			{
 				Destroy( this.gameObject );
+				return;
 			} else {
 				Instance = this;
 			}
