@@ -58,8 +58,7 @@ public class MainBackground : MonoBehaviour
         // Turns 0.25 degrees clockwise per minute, so 1440 minutes make one full turn. From
         // straight down at midnight, the sun points left at 06:00 (360 min), up at noon and right
         // at 18:00.
-        var v = Quaternion.Euler(0, 0, -0.25f * minute) * zeroSun;
-        return v;
+        return Quaternion.Euler(0, 0, -0.25f * minute) * zeroSun;
     }
 
     private float minuteFromMidnight()

@@ -17,19 +17,16 @@
 
 		public void PauseNetRelease()
 		{
-			SailorReleaseHandContractionEvent eventParam = new SailorReleaseHandContractionEvent(SailorReleaseHandContractionEvent.TYPE);
-			DispatchEvent(eventParam);
+			DispatchEvent(new SailorReleaseHandContractionEvent(SailorReleaseHandContractionEvent.TYPE));
 		}
 
 		public void Dive()
 		{
-			var eventParam = new DiveEvent(DiveEvent.TYPE);
-			DispatchEvent(eventParam);
+			DispatchEvent(new DiveEvent(DiveEvent.TYPE));
 		}
 
 		public void ThrowFish()
 		{
-			var eventParam = new DiveEvent(ThrowFishesEvent.TYPE);
-			DispatchEvent(eventParam);
+			DispatchEvent(new DiveEvent(ThrowFishesEvent.TYPE));
 		}
 	}
