@@ -5,9 +5,9 @@ using Events;
 using UnityEngine;
 using Xunit;
 
-// One test a job of shared/JOBS.md, then the rules that the jobs rest on, each through the example's
-// scene. The tests share the engine's static state (the pool's Instance, the event listeners, Time),
-// so they stay in this one class.
+// One test for each thing the scripts do, then the rules that these rest on, each through the
+// example's scene. The tests share the engine's static state (the pool's Instance, the event
+// listeners, Time), so they stay in this one class.
 public class JobTests
 {
     private readonly Scene scene = new Scene();
